@@ -14,5 +14,23 @@ namespace Renvador.ArmDevTool.Scons.Properties
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("scons.setting")]
+        public string SconsSettingFile {
+            get {
+                return ((string)(this["SconsSettingFile"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("geksc.setting")]
+        public string GekscSettingFile {
+            get {
+                return ((string)(this["GekscSettingFile"]));
+            }
+        }
     }
 }
