@@ -45,11 +45,13 @@ namespace Renvador.ArmDevTool.Scons {
                         _Runner.DoBuild(pathTextBox.Text, threadCountBox.SelectedIndex + 1);
                         return;
                     }
-                    // On error the groups are still re-enabled below, since the return only skips
-                    // the result and output lines.
+                    // On error only the message and the end line are shown, and the groups are
+                    // re-enabled here before the return skips the result and output lines.
                     if (e.Error != null) {
                         statusBox.AppendText(System.Windows.Media.Brushes.Red, e.Error.Message);
                         statusBox.AppendText(Brushes.Blue, StringResources.UiStringMessageBoxEnd);
+                        actionsGroup.IsEnabled = true;
+                        optionsGroup.IsEnabled = true;
                         return;
                     }
                     if (e.Result != null) {
@@ -107,7 +109,8 @@ namespace Renvador.ArmDevTool.Scons {
 
         /// <summary>
         /// The groups are disabled before starting and stay disabled only if the run started; on
-        /// failure they are re-enabled at once so the user can retry.
+        /// failure they are re-enabled at once so the user can retry, and no follow-on build of a
+        /// Configure is left pending.
         /// </summary>
         private void _Run(Func<string, int, bool> run, string message) {
             actionsGroup.IsEnabled = false;
@@ -119,6 +122,7 @@ namespace Renvador.ArmDevTool.Scons {
                 statusBox.AppendText(Brushes.Blue, string.Format(StringResources.UiStringMessageBeginOperation, message));
             } else {
                 statusBox.AppendText(Brushes.Red, string.Format(StringResources.UiStringMessageCanNotSuchOperation, message));
+                _InitWorked = false;
             }
             actionsGroup.IsEnabled = !result;
             optionsGroup.IsEnabled = !result;
