@@ -37,10 +37,10 @@ namespace Renvador.ArmDevTool.Scons {
             runLine.TextEffects.Add(effLine);
 
             // 複輪化したメッセージを1行のテキストとして構築する。
-            Paragraph paragraph = new Paragraph(runLine);
+            Paragraph paragraph = new Paragraph(run);
             // Zero margin keeps consecutive log paragraphs packed without gaps.
             paragraph.Margin = new Thickness(0, 0, 0, 0);
-            paragraph.Inlines.Add(run);
+            paragraph.Inlines.Add(runLine);
 
             // ステータスボックスにメッセージを表示する。
             document.Blocks.Add(paragraph);
