@@ -12,10 +12,10 @@ namespace Renvador.ArmDevTool.Scons {
     public sealed partial class ProcessRunner {
         // A run that outlasts this many milliseconds (one hour) is killed.
         private const int _Timeout = 60 * 60 * 1000;
-        private readonly BackgroundWorker _Workder;
+        private readonly BackgroundWorker _Worker;
         private string _ProjectPath;
-        private DataReceivedEventHandler _StdOutRecivedEventData;
-        private DataReceivedEventHandler _StdErrRecivedEventData;
+        private DataReceivedEventHandler _StdOutDataReceived;
+        private DataReceivedEventHandler _StdErrDataReceived;
         private RunWorkerCompletedEventHandler _OperationFinished;
         private string _SconsSettingFile;
         private string _GekscSettingFile;
@@ -30,9 +30,9 @@ namespace Renvador.ArmDevTool.Scons {
             // The setting-file paths are read before the worker exists, so the window can show
             // them right after construction.
             _ReadSettingFile();
-            _Workder = new BackgroundWorker();
-            _Workder.RunWorkerCompleted += new RunWorkerCompletedEventHandler(_RunWorkerCompleted);
-            _Workder.DoWork += new DoWorkEventHandler(_DoWork);
+            _Worker = new BackgroundWorker();
+            _Worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(_RunWorkerCompleted);
+            _Worker.DoWork += new DoWorkEventHandler(_DoWork);
         }
 
         public string SconsSettingFile {
@@ -48,11 +48,11 @@ namespace Renvador.ArmDevTool.Scons {
         }
 
         public void SetOutFuncHandler(DataReceivedEventHandler handler) {
-            _StdOutRecivedEventData = handler;
+            _StdOutDataReceived = handler;
         }
 
         public void SetErrFuncHandler(DataReceivedEventHandler handler) {
-            _StdErrRecivedEventData = handler;
+            _StdErrDataReceived = handler;
         }
 
         public void SetOperationFinishedHandler(RunWorkerCompletedEventHandler handler) {
@@ -74,7 +74,7 @@ namespace Renvador.ArmDevTool.Scons {
         }
 
         private bool _Start(string projectPath, string target, string label) {
-            if (_Workder.IsBusy || string.IsNullOrEmpty(projectPath) || !Directory.Exists(projectPath)) {
+            if (_Worker.IsBusy || string.IsNullOrEmpty(projectPath) || !Directory.Exists(projectPath)) {
                 return false;
             }
             _ProjectPath = projectPath;
@@ -82,7 +82,7 @@ namespace Renvador.ArmDevTool.Scons {
             arguments.Target = target;
             arguments.Timeout = _Timeout;
             arguments.Label = label;
-            _Workder.RunWorkerAsync(arguments);
+            _Worker.RunWorkerAsync(arguments);
             return true;
         }
 
@@ -95,8 +95,8 @@ namespace Renvador.ArmDevTool.Scons {
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.RedirectStandardOutput = true;
                 process.StartInfo.RedirectStandardError = true;
-                process.OutputDataReceived += _StdOutRecivedEventData;
-                process.ErrorDataReceived += _StdErrRecivedEventData;
+                process.OutputDataReceived += _StdOutDataReceived;
+                process.ErrorDataReceived += _StdErrDataReceived;
                 process.Start();
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
