@@ -14,17 +14,17 @@ namespace Renvador.ArmDevTool.Scons {
     /// </summary>
     public sealed partial class MainWindow : Window {
         private readonly ProcessRunner _Runner;
-        private bool _InitWorked;
+        private bool _BuildAfterInitialize;
 
         public MainWindow() {
             InitializeComponent();
             _Runner = new ProcessRunner();
-            _Runner.SetOutFuncHandler(new DataReceivedEventHandler(_OutputLogLiteral));
+            _Runner.SetOutFuncHandler(UcStatusBox1_StdOutEventHandler);
             _Runner.SetErrFuncHandler(UcStatusBox1_StdErrEventHandler);
             _Runner.SetOperationFinishedHandler(UcStatusBox1_OperationFinished);
             _InitLiteral();
             _InitUi();
-            _InitWorked = false;
+            _BuildAfterInitialize = false;
         }
 
         private void UcStatusBox1_OperationFinished(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) {
@@ -40,9 +40,9 @@ namespace Renvador.ArmDevTool.Scons {
                     // A Configure run sets this flag, so its completion immediately starts a build
                     // with the same folder and processor count and leaves the groups disabled
                     // until that build finishes.
-                    if (_InitWorked) {
-                        _InitWorked = false;
-                        _Runner.DoBuild(pathTextBox.Text, threadCountBox.SelectedIndex + 1);
+                    if (_BuildAfterInitialize) {
+                        _BuildAfterInitialize = false;
+                        _Runner.DoBuild(_ProjectPath, _Processors);
                         return;
                     }
                     // On error only the message and the end line are shown, and the groups are
@@ -90,9 +90,9 @@ namespace Renvador.ArmDevTool.Scons {
             statusBox.AppendText(Brushes.Red, e.Data);
         }
 
-        private void _OutputLogLiteral(object sender, System.Diagnostics.DataReceivedEventArgs e) {
+        private void UcStatusBox1_StdOutEventHandler(object sender, System.Diagnostics.DataReceivedEventArgs e) {
             if (this.Dispatcher.Thread != Thread.CurrentThread) {
-                this.Dispatcher.Invoke(new System.Diagnostics.DataReceivedEventHandler(_OutputLogLiteral), new object[] {
+                this.Dispatcher.Invoke(new System.Diagnostics.DataReceivedEventHandler(UcStatusBox1_StdOutEventHandler), new object[] {
                 sender,
                 e});
                 return;
@@ -122,7 +122,7 @@ namespace Renvador.ArmDevTool.Scons {
                 statusBox.AppendText(Brushes.Blue, string.Format(StringResources.UiStringMessageBeginOperation, message));
             } else {
                 statusBox.AppendText(Brushes.Red, string.Format(StringResources.UiStringMessageCanNotSuchOperation, message));
-                _InitWorked = false;
+                _BuildAfterInitialize = false;
             }
             actionsGroup.IsEnabled = !result;
             optionsGroup.IsEnabled = !result;
@@ -145,7 +145,7 @@ namespace Renvador.ArmDevTool.Scons {
         }
 
         private void ButtonConfigure_Click(object sender, RoutedEventArgs e) {
-            _InitWorked = true;
+            _BuildAfterInitialize = true;
             _Run(_Runner.DoInitialize, StringResources.UiStringMenuItemNameConfigure);
         }
 
@@ -158,9 +158,9 @@ namespace Renvador.ArmDevTool.Scons {
         private void _InitUi() {
             // One entry per logical processor; index 0 means one process, so the selected index
             // plus one is the count passed to the runner.
-            int processors1 = Environment.ProcessorCount;
+            int processors = Environment.ProcessorCount;
             threadCountBox.Items.Clear();
-            for (int i = 0; i < processors1; i++) {
+            for (int i = 0; i < processors; i++) {
                 System.Windows.Controls.ComboBoxItem item = new System.Windows.Controls.ComboBoxItem();
                 item.Content = string.Format(StringResources.UiStringSelectProcessors, i + 1);
                 threadCountBox.Items.Add(item);
