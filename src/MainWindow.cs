@@ -169,17 +169,17 @@ namespace Renvador.ArmDevTool.Scons {
         }
 
         private void _InitLiteral() {
-            processorLabel.Content = _GetVersion(StringResources.UiStringLabelCurrentAlsdk);
-            countLabel.Content = _GetVersion(StringResources.UiStringLabelCurrentGeko);
+            alsdkVersionLabel.Content = _GetVersion(StringResources.UiStringLabelCurrentAlsdk);
+            gekoVersionLabel.Content = _GetVersion(StringResources.UiStringLabelCurrentGeko);
             if (null == _Runner) {
-                pathValueLabel.Content = StringResources.UiStringLabelInvalidSettingFile;
-                statusValueLabel.Content = StringResources.UiStringLabelInvalidSettingFile2;
+                sconsSettingFileLabel.Content = StringResources.UiStringLabelInvalidSettingFile;
+                gekscSettingFileLabel.Content = StringResources.UiStringLabelInvalidSettingFile2;
             } else {
                 // An empty or missing setting-file path shows the invalid-setting label instead of
                 // the formatted path.
-                pathValueLabel.Content = string.IsNullOrEmpty(_Runner.SconsSettingFile)
+                sconsSettingFileLabel.Content = string.IsNullOrEmpty(_Runner.SconsSettingFile)
                     ? StringResources.UiStringLabelInvalidSettingFile : string.Format(StringResources.UiStringLabelAlcompiler, _Runner.SconsSettingFile);
-                statusValueLabel.Content = string.IsNullOrEmpty(_Runner.GekscSettingFile)
+                gekscSettingFileLabel.Content = string.IsNullOrEmpty(_Runner.GekscSettingFile)
                     ? StringResources.UiStringLabelInvalidSettingFile2 : string.Format(StringResources.UiStringLabelGeksc, _Runner.GekscSettingFile);
             }
         }
