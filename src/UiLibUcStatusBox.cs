@@ -36,7 +36,7 @@ namespace Renvador.ArmDevTool.Scons {
             run.TextEffects.Add(effMessage);
             runLine.TextEffects.Add(effLine);
 
-            // 複輪化したメッセージを1行のテキストとして構築する。
+            // 装飾したメッセージを1行のテキストとして構築する。
             Paragraph paragraph = new Paragraph(run);
             // Zero margin keeps consecutive log paragraphs packed without gaps.
             paragraph.Margin = new Thickness(0, 0, 0, 0);
@@ -77,7 +77,7 @@ namespace Renvador.ArmDevTool.Scons {
             GC.Collect();
         }
 
-        private void aMenuItemClear_Click(object sender, RoutedEventArgs e) {
+        private void MenuItemClear_Click(object sender, RoutedEventArgs e) {
             ClearText();
         }
     }
