@@ -139,8 +139,6 @@ namespace Renvador.ArmDevTool.Scons {
         }
 
         private void ButtonBuild_Click(object sender, RoutedEventArgs e) {
-            // The two buttons share the runner call, so only the message text differs from
-            // Configure.
             _Run(_Runner.DoBuild, StringResources.UiStringMenuItemNameBuild);
         }
 
