@@ -182,16 +182,16 @@ namespace Renvador.ArmDevTool.Scons {
             }
         }
 
-        private static string _GetVersion(string path) {
+        private static string _GetVersion(string sdkName) {
             // Strict pattern: only literal dots, such as "1.2.3V4.5.6".
-            Regex regex = new Regex(@"[0-9]+\.[0-9]+\.[0-9]+V[0-9]+\.[0-9]+\.[0-9]+");
+            Regex strictRegex = new Regex(@"[0-9]+\.[0-9]+\.[0-9]+V[0-9]+\.[0-9]+\.[0-9]+");
             // Unescaped dots match any character, so this looser pattern is tried first and also
             // accepts forms like "1.2.3_V4.5.6"; the strict one is only a fallback, and an empty
             // string comes back when neither matches.
-            Regex regexDriverVersion = new Regex(@"[0-9]+.[0-9]+.[0-9]+.V[0-9]+.[0-9]+.[0-9]+");
-            string ver = regexDriverVersion.Match(path).Value;
+            Regex looseRegex = new Regex(@"[0-9]+.[0-9]+.[0-9]+.V[0-9]+.[0-9]+.[0-9]+");
+            string ver = looseRegex.Match(sdkName).Value;
             if (string.IsNullOrEmpty(ver)) {
-                ver = regex.Match(path).Value;
+                ver = strictRegex.Match(sdkName).Value;
             }
             return ver;
         }
