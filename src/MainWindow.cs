@@ -1,6 +1,5 @@
 using Renvador.ArmDevTool.Scons.Properties;
 using System;
-using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
